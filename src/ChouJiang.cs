@@ -1,0 +1,81 @@
+namespace ChouJiang
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Controls;
+
+    public class Person
+    {
+        public string Name { get; set; }
+
+        public string Photo { get; set; }
+
+        /// <summary>
+        /// Set when the winning animation ends. It drives newest-first ordering and undo.
+        /// </summary>
+        public DateTime 中奖时间 { get; set; }
+
+        /// <summary>
+        /// File name minus its last four characters. It is filled only on winning.
+        /// </summary>
+        public string 姓名 { get; set; }
+    }
+
+    public partial class ShowWinners : Window
+    {
+        private List<Person> _ws;
+
+        public ShowWinners()
+        {
+            this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            this.InitializeComponent();
+        }
+
+        public List<Person> Ws
+        {
+            set
+            {
+                this._ws = value;
+                // Newest win first. ToList builds a new list, so the caller's list keeps its own
+                // order.
+                this._ws = this._ws.OrderByDescending<Person, DateTime>(o => o.中奖时间).ToList<Person>();
+                foreach (Person p in this._ws)
+                {
+                    UserControlWinner winner = new UserControlWinner {
+                        p = p
+                    };
+                    this.stackpanel1.Children.Add(winner);
+                }
+            }
+        }
+    }
+
+    public partial class WindowOut : Window
+    {
+        public WindowOut()
+        {
+            this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            this.InitializeComponent();
+            base.Width = 300.0;
+            base.Height = 150.0;
+            this.textpwd.Focus();
+        }
+
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.textpwd.Text == "6606")
+            {
+                this.DialogResult = true;
+                this.Close();
+            }
+            else
+            {
+                // Setting DialogResult on a modal window also closes it, so a wrong entry returns
+                // false and the main window stays open.
+                this.DialogResult = false;
+            }
+        }
+    }
+}
