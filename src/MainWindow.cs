@@ -112,7 +112,7 @@ namespace ChouJiang
 
         private void myStoryboardCompleted(object sender, EventArgs eventArgs)
         {
-            // Records whoever nowid points at when the storyboard finishes, not when it started.
+            // ShowAnimation points nowid at the animated person again before this runs.
             // These steps read persons[nowid], so RemoveAt must stay last.
             this.persons[this.nowid].中奖时间 = DateTime.Now;
             // Drops a four-character extension: "a.jpg" (length 5) gives Substring(0, 1) = "a".
@@ -122,7 +122,7 @@ namespace ChouJiang
             this.labelwinners.Content = this.winners.Count.ToString() + "/" + this.persons.Count.ToString();
             // Modal: the overlay canvas and the old photo stay until the list window is closed.
             new ShowWinners { Ws = this.winners }.ShowDialog();
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(this.grid1); i++)
+            for (int i = VisualTreeHelper.GetChildrenCount(this.grid1) - 1; i >= 0; i--)
             {
                 DependencyObject child = VisualTreeHelper.GetChild(this.grid1, i);
                 if (child is Canvas)
@@ -149,6 +149,13 @@ namespace ChouJiang
 
         private void ShowAnimation()
         {
+            // With nobody left in the pool there is no one to draw.
+            if (this.persons.Count == 0)
+            {
+                return;
+            }
+            // The person shown now is the one recorded, even if the timer moves nowid meanwhile.
+            Person person = this.persons[this.nowid];
             Canvas content = new Canvas {
                 Margin = new Thickness(0.0)
             };
@@ -200,7 +207,15 @@ namespace ChouJiang
             this.myStoryboard.Children.Add(animation3);
             Storyboard.SetTargetName(animation3, element.Name);
             Storyboard.SetTargetProperty(animation3, new PropertyPath(FrameworkElement.MarginProperty));
-            this.myStoryboard.Completed += new EventHandler(this.myStoryboardCompleted);
+            this.myStoryboard.Completed += (s, a) =>
+            {
+                // -1 when an earlier animation of the same person has already recorded them.
+                this.nowid = this.persons.IndexOf(person);
+                if (this.nowid >= 0)
+                {
+                    this.myStoryboardCompleted(s, a);
+                }
+            };
             this.myStoryboard.Begin(content);
         }
 
@@ -220,8 +235,11 @@ namespace ChouJiang
             // Photo is a relative path, read as a site-of-origin file beside the application.
             StreamResourceInfo remoteStream = Application.GetRemoteStream(uriResource);
             image.BeginInit();
+            // OnLoad reads the whole file in EndInit, so the stream can be closed straight after.
+            image.CacheOption = BitmapCacheOption.OnLoad;
             image.StreamSource = remoteStream.Stream;
             image.EndInit();
+            remoteStream.Stream.Close();
             this.imgperson.Source = image;
         }
 

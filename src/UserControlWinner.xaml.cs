@@ -22,8 +22,10 @@ namespace ChouJiang
                 BitmapImage image = new BitmapImage();
                 StreamResourceInfo remoteStream = Application.GetRemoteStream(new Uri(value.Photo, UriKind.Relative));
                 image.BeginInit();
+                image.CacheOption = BitmapCacheOption.OnLoad;
                 image.StreamSource = remoteStream.Stream;
                 image.EndInit();
+                remoteStream.Stream.Close();
                 this.imgwinner.Source = image;
                 this.lblname.Content = value.姓名;
             }
