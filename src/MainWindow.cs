@@ -207,13 +207,13 @@ namespace ChouJiang
             this.myStoryboard.Children.Add(animation3);
             Storyboard.SetTargetName(animation3, element.Name);
             Storyboard.SetTargetProperty(animation3, new PropertyPath(FrameworkElement.MarginProperty));
-            this.myStoryboard.Completed += (s, a) =>
+            this.myStoryboard.Completed += (sender, eventArgs) =>
             {
                 // -1 when an earlier animation of the same person has already recorded them.
                 this.nowid = this.persons.IndexOf(person);
                 if (this.nowid >= 0)
                 {
-                    this.myStoryboardCompleted(s, a);
+                    this.myStoryboardCompleted(sender, eventArgs);
                 }
             };
             this.myStoryboard.Begin(content);
