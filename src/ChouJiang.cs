@@ -8,7 +8,7 @@ namespace ChouJiang
 
     public class Person
     {
-        public string Name { get; set; }
+        public string FileName { get; set; }
 
         public string Photo { get; set; }
 

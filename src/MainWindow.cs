@@ -89,7 +89,7 @@ namespace ChouJiang
                 foreach (FileInfo info in files)
                 {
                     Person item = new Person {
-                        Name = info.Name,
+                        FileName = info.Name,
                         Photo = "images/" + info.Name
                     };
                     this.persons.Add(item);
@@ -116,7 +116,7 @@ namespace ChouJiang
             // These steps read persons[nowid], so RemoveAt must stay last.
             this.persons[this.nowid].中奖时间 = DateTime.Now;
             // Drops a four-character extension: "a.jpg" (length 5) gives Substring(0, 1) = "a".
-            this.persons[this.nowid].姓名 = this.persons[this.nowid].Name.Substring(0, this.persons[this.nowid].Name.Length - 4);
+            this.persons[this.nowid].姓名 = this.persons[this.nowid].FileName.Substring(0, this.persons[this.nowid].FileName.Length - 4);
             this.winners.Add(this.persons[this.nowid]);
             this.persons.RemoveAt(this.nowid);
             this.labelwinners.Content = this.winners.Count.ToString() + "/" + this.persons.Count.ToString();
@@ -229,7 +229,7 @@ namespace ChouJiang
             // A new Random on each call, giving an index from 0 to Count - 1.
             int index = new Random().Next(0, this.persons.Count);
             this.nowid = index;
-            this.lblNameShow.Content = this.persons[index].Name.Substring(0, this.persons[index].Name.Length - 4);
+            this.lblNameShow.Content = this.persons[index].FileName.Substring(0, this.persons[index].FileName.Length - 4);
             BitmapImage image = new BitmapImage();
             Uri uriResource = new Uri(this.persons[index].Photo.ToString(), UriKind.Relative);
             // Photo is a relative path, read as a site-of-origin file beside the application.
