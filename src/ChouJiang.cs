@@ -25,7 +25,7 @@ namespace ChouJiang
 
     public partial class ShowWinners : Window
     {
-        private List<Person> _ws;
+        private List<Person> _winners;
 
         public ShowWinners()
         {
@@ -33,18 +33,17 @@ namespace ChouJiang
             this.InitializeComponent();
         }
 
-        public List<Person> Ws
+        public List<Person> Winners
         {
             set
             {
-                this._ws = value;
                 // Newest win first. ToList builds a new list, so the caller's list keeps its own
                 // order.
-                this._ws = this._ws.OrderByDescending<Person, DateTime>(o => o.中奖时间).ToList<Person>();
-                foreach (Person p in this._ws)
+                this._winners = value.OrderByDescending(o => o.中奖时间).ToList();
+                foreach (Person p in this._winners)
                 {
                     UserControlWinner winner = new UserControlWinner {
-                        p = p
+                        Winner = p
                     };
                     this.stackpanel1.Children.Add(winner);
                 }

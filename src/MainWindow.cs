@@ -107,7 +107,7 @@ namespace ChouJiang
 
         private void labelwinners_MouseDown(object sender, MouseButtonEventArgs e)
         {
-            new ShowWinners { Ws = this.winners }.Show();
+            new ShowWinners { Winners = this.winners }.Show();
         }
 
         private void myStoryboardCompleted(object sender, EventArgs eventArgs)
@@ -121,7 +121,7 @@ namespace ChouJiang
             this.persons.RemoveAt(this.nowid);
             this.labelwinners.Content = this.winners.Count.ToString() + "/" + this.persons.Count.ToString();
             // Modal: the overlay canvas and the old photo stay until the list window is closed.
-            new ShowWinners { Ws = this.winners }.ShowDialog();
+            new ShowWinners { Winners = this.winners }.ShowDialog();
             for (int i = VisualTreeHelper.GetChildrenCount(this.grid1) - 1; i >= 0; i--)
             {
                 DependencyObject child = VisualTreeHelper.GetChild(this.grid1, i);

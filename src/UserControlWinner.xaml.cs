@@ -13,7 +13,7 @@ namespace ChouJiang
             this.InitializeComponent();
         }
 
-        public Person p
+        public Person Winner
         {
             set
             {
