@@ -159,11 +159,8 @@ namespace ChouJiang
             Canvas content = new Canvas {
                 Margin = new Thickness(0.0)
             };
-            Image image = new Image {
-                Source = new BitmapImage(new Uri("pack://application:,,,/back.jpg"))
-            };
-            content.Background = new ImageBrush { 
-                ImageSource = image.Source,
+            content.Background = new ImageBrush {
+                ImageSource = new BitmapImage(new Uri("pack://application:,,,/back.jpg")),
                 Stretch = Stretch.UniformToFill
             };
             // Begin is called with the canvas, so the storyboard resolves "mypic" through this
