@@ -138,10 +138,9 @@ namespace ChouJiang
             // Closing is always cancelled. Only a true result from the password dialog shuts the
             // application down.
             e.Cancel = true;
-            WindowOut out2 = new WindowOut();
-            out2.ShowDialog();
-            bool? dialogResult = out2.DialogResult;
-            if ((dialogResult.GetValueOrDefault() == true) && dialogResult.HasValue)
+            WindowOut windowOut = new WindowOut();
+            windowOut.ShowDialog();
+            if (windowOut.DialogResult == true)
             {
                 Application.Current.Shutdown();
             }
