@@ -252,7 +252,7 @@ namespace ChouJiang
             this.dtimer.Stop();
             DropShadowEffect effect = new DropShadowEffect {
                 ShadowDepth = 0.0,
-                Color = Color.FromRgb(0xff, 0xff, 0xff),
+                Color = Colors.White,
                 Opacity = 1.0,
                 BlurRadius = 100.0
             };
