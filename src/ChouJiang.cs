@@ -29,7 +29,7 @@ namespace ChouJiang
 
         public ShowWinners()
         {
-            this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             this.InitializeComponent();
         }
 
@@ -55,10 +55,10 @@ namespace ChouJiang
     {
         public WindowOut()
         {
-            this.WindowStartupLocation = System.Windows.WindowStartupLocation.CenterScreen;
+            this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             this.InitializeComponent();
-            base.Width = 300.0;
-            base.Height = 150.0;
+            this.Width = 300.0;
+            this.Height = 150.0;
             this.textpwd.Focus();
         }
 

@@ -35,7 +35,7 @@ namespace ChouJiang
                 this.dtimer = new DispatcherTimer();
                 // 0.02 s gives about 50 photo changes per second while running.
                 this.dtimer.Interval = TimeSpan.FromSeconds(0.02);
-                this.dtimer.Tick += new EventHandler(this.dtimer_Tick);
+                this.dtimer.Tick += this.dtimer_Tick;
             }
             // Winners over people still in the pool, e.g. "3/47".
             this.labelwinners.Content = this.winners.Count.ToString() + "/" + this.persons.Count.ToString();
@@ -57,7 +57,7 @@ namespace ChouJiang
                 }
                 // Newest first, so index 0 is the latest win. The person returns to the pool still
                 // holding 中奖时间 and 姓名.
-                this.winners = this.winners.OrderByDescending<Person, DateTime>(o => o.中奖时间).ToList<Person>();
+                this.winners = this.winners.OrderByDescending(o => o.中奖时间).ToList();
                 Person item = this.winners[0];
                 this.winners.RemoveAt(0);
                 this.persons.Add(item);
@@ -227,7 +227,7 @@ namespace ChouJiang
             this.nowid = index;
             this.lblNameShow.Content = this.persons[index].FileName.Substring(0, this.persons[index].FileName.Length - 4);
             BitmapImage image = new BitmapImage();
-            Uri uriResource = new Uri(this.persons[index].Photo.ToString(), UriKind.Relative);
+            Uri uriResource = new Uri(this.persons[index].Photo, UriKind.Relative);
             // Photo is a relative path, read as a site-of-origin file beside the application.
             StreamResourceInfo remoteStream = Application.GetRemoteStream(uriResource);
             image.BeginInit();
